@@ -1,0 +1,24 @@
+namespace Enterprise.Common.Interop;
+
+using System;
+
+using Interfaces;
+
+public class ExecuterWithDumpCreation
+{
+    private unsafe static int ExceptionFilter(_EXCEPTION_POINTERS* exceptionPointers,
+         ICrashDumpToProvidedDirectoryCreator crashDumpCreator,
+                                              string dumpDirectory)
+    {
+        int t;
+        IntPtr a = (IntPtr)exceptionPointers;
+
+        crashDumpCreator.CreateDumpForStructuredException(a, dumpDirectory);
+
+        // Zero means continue search: the dump is written first, then outer handlers still see the
+        // exception.
+        t = 0;
+
+        return t;
+    }
+};

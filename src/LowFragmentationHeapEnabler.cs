@@ -1,0 +1,6 @@
+namespace Enterprise.Common.Interop;
+
+
+public class LowFragmentationHeapEnabler
+{
+};
