@@ -1,11 +1,25 @@
 namespace Enterprise.Common.Interop;
 
 using System;
+using System.Runtime.InteropServices;
 
 using Interfaces;
 
 public class ExecuterWithDumpCreation
 {
+    public static unsafe void Execute(Action action, ICrashDumpToProvidedDirectoryCreator crashDumpCreator,
+        string dumpDirectory)
+    {
+        try
+        {
+            action();
+        }
+        catch when(ExceptionFilter((_EXCEPTION_POINTERS*)Marshal.GetExceptionPointers(), crashDumpCreator,
+            dumpDirectory) != 0)
+        {
+        }
+    }
+
     private unsafe static int ExceptionFilter(_EXCEPTION_POINTERS* exceptionPointers,
          ICrashDumpToProvidedDirectoryCreator crashDumpCreator,
                                               string dumpDirectory)

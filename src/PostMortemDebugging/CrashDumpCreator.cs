@@ -1,6 +1,7 @@
 namespace Enterprise.Common.Interop.PostMortemDebugging;
 
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 
 using Interfaces;
@@ -32,6 +33,14 @@ public partial class CrashDumpCreator : ICrashDumpToProvidedDirectoryCreator, ID
     {
         // Uses DefaultMaxDumpCount (3) and does not request the debug privilege.
         Initialize(logger, DefaultMaxDumpCount, false);
+    }
+
+    unsafe void Initialize(IInteropLogger logger, int maximumDumpsCount, bool addSeDebugPrivilege)
+    {
+        pimpl_ = (CrashDumpCreatorImplementation*)Marshal.AllocHGlobal(sizeof(CrashDumpCreatorImplementation));
+        pimpl_->logger_ = GCHandle.Alloc(logger);
+        pimpl_->maximumDumpsCount_ = maximumDumpsCount;
+        pimpl_->addSeDebugPrivilege_ = addSeDebugPrivilege;
     }
 
     void DisposeSubobjects()
@@ -70,6 +79,40 @@ public partial class CrashDumpCreator : ICrashDumpToProvidedDirectoryCreator, ID
     }
 
     #endregion
+
+    // Runs in a failing process, so it never throws.
+    public unsafe void CreateDumpForStructuredException(IntPtr exceptionPointers, string dumpDirectory)
+    {
+        IInteropLogger logger = (IInteropLogger)pimpl_->logger_.Target!;
+
+        try
+        {
+            if(pimpl_->addSeDebugPrivilege_ && !Environment.IsPrivilegedProcess)
+            {
+                logger.LogError("The debug privilege could not be added");
+            }
+
+            Directory.CreateDirectory(dumpDirectory);
+
+            // The names sort by time; with the new one at most maximumDumpsCount_ stay.
+            string[] dumps = Directory.GetFiles(dumpDirectory, "*.dmp");
+            Array.Sort(dumps, StringComparer.Ordinal);
+
+            for(int i = 0; i <= dumps.Length - pimpl_->maximumDumpsCount_; i++)
+            {
+                File.Delete(dumps[i]);
+            }
+
+            int id = Environment.ProcessId;
+            string fileName = $"{DateTime.UtcNow:yyyyMMddHHmmssfff}_{id}.dmp";
+
+            DbgHelp.MiniDumpWriteDump(id, Path.Combine(dumpDirectory, fileName), exceptionPointers);
+        }
+        catch(Exception e)
+        {
+            logger.LogError("Dump not written: " + e.Message);
+        }
+    }
 
     /// <summary>
     /// Static and not readonly, so changing it affects every later one-argument construction.
