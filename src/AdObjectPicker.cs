@@ -19,9 +19,6 @@ public class AdObjectPicker : IAdObjectPicker
               ScopeDescription[]? scopes,
               string[]? attributeNamesToFetch)
     {
-        IEnumerable<ObjectSelection> t = NativeGlobals.
-                   PickObjects(parentWindow, allowMultipleSelection, scopes, attributeNamesToFetch);
-
-        return t;
+        return NativeGlobals.PickObjects(parentWindow, allowMultipleSelection, scopes, attributeNamesToFetch);
     }
 }

@@ -24,15 +24,10 @@ public class ExecuterWithDumpCreation
          ICrashDumpToProvidedDirectoryCreator crashDumpCreator,
                                               string dumpDirectory)
     {
-        int t;
-        IntPtr a = (IntPtr)exceptionPointers;
-
-        crashDumpCreator.CreateDumpForStructuredException(a, dumpDirectory);
+        crashDumpCreator.CreateDumpForStructuredException((IntPtr)exceptionPointers, dumpDirectory);
 
         // Zero means continue search: the dump is written first, then outer handlers still see the
         // exception.
-        t = 0;
-
-        return t;
+        return 0;
     }
 };

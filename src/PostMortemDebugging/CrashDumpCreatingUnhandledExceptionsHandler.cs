@@ -38,15 +38,9 @@ public class CrashDumpCreatingUnhandledExceptionsHandler : IDisposable
         // shared holder.
         CrashDumpNativeTypes.ExceptionFilterParametersHolder* t = NativeGlobals.ExceptionFilterParameters;
 
-        void* a;
-
         if(t is not null)
         {
-            a = NativeGlobals.DeallocateFilterParametersHolder(t, 1U);
-        }
-        else
-        {
-            a = null;
+            NativeGlobals.DeallocateFilterParametersHolder(t, 1U);
         }
 
         // Clearing the shared pointer makes a later Dispose skip deallocation.

@@ -47,16 +47,9 @@ public partial class CrashDumpCreator : ICrashDumpToProvidedDirectoryCreator, ID
     {
         unsafe
         {
-            CrashDumpCreatorImplementation* t = pimpl_;
-            void* a;
-
-            if(t is not null)
+            if(pimpl_ is not null)
             {
-                a = NativeGlobals.DeallocateCreatorImplementation(t, 1U);
-            }
-            else
-            {
-                a = null;
+                NativeGlobals.DeallocateCreatorImplementation(pimpl_, 1U);
             }
 
             // Nulling pimpl_ makes repeated Dispose calls skip deallocation.
