@@ -30,21 +30,17 @@ internal static unsafe class NativeGlobals
 {
     public static CrashDumpNativeTypes.ExceptionFilterParametersHolder* ExceptionFilterParameters;
 
-    public static void* DeallocateCreatorImplementation(CrashDumpCreatorImplementation* t, uint flags)
+    public static void DeallocateCreatorImplementation(CrashDumpCreatorImplementation* implementation)
     {
-        t->logger_.Free();
-        Marshal.FreeHGlobal((IntPtr)t);
-
-        return t;
+        implementation->logger_.Free();
+        Marshal.FreeHGlobal((IntPtr)implementation);
     }
 
-    public static void* DeallocateFilterParametersHolder(CrashDumpNativeTypes.ExceptionFilterParametersHolder* t, uint flags)
+    public static void DeallocateFilterParametersHolder(CrashDumpNativeTypes.ExceptionFilterParametersHolder* holder)
     {
-        t->crashDumpCreator_.Free();
-        t->dumpDirectory_.Free();
-        Marshal.FreeHGlobal((IntPtr)t);
-
-        return t;
+        holder->crashDumpCreator_.Free();
+        holder->dumpDirectory_.Free();
+        Marshal.FreeHGlobal((IntPtr)holder);
     }
 
     public static IEnumerable<ObjectSelection> PickObjects(IntPtr parentWindow, bool allowMultipleSelection,

@@ -40,7 +40,7 @@ public class CrashDumpCreatingUnhandledExceptionsHandler : IDisposable
 
         if(t is not null)
         {
-            NativeGlobals.DeallocateFilterParametersHolder(t, 1U);
+            NativeGlobals.DeallocateFilterParametersHolder(t);
         }
 
         // Clearing the shared pointer makes a later Dispose skip deallocation.

@@ -49,7 +49,7 @@ public partial class CrashDumpCreator : ICrashDumpToProvidedDirectoryCreator, ID
         {
             if(pimpl_ is not null)
             {
-                NativeGlobals.DeallocateCreatorImplementation(pimpl_, 1U);
+                NativeGlobals.DeallocateCreatorImplementation(pimpl_);
             }
 
             // Nulling pimpl_ makes repeated Dispose calls skip deallocation.
