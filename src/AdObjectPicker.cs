@@ -1,7 +1,6 @@
 namespace Enterprise.Common.Interop;
 
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
